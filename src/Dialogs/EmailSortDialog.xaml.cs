@@ -41,6 +41,7 @@ namespace ObsaTra.Dialogs
 
         private void ExitBtn_Click(object sender, RoutedEventArgs e)
         {
+            Close();
         }
 
         private void btnApplyFilter_Click(object sender, RoutedEventArgs e)

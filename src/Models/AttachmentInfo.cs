@@ -1,0 +1,10 @@
+using MailKit;
+
+namespace ObsaTra.Models
+{
+    public class AttachmentInfo
+    {
+        public int Id { get; set; }
+        public BodyPartBasic Attachment { get; set; }
+    }
+}
