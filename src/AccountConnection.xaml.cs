@@ -527,7 +527,7 @@ namespace ObsaTra
                     optCustomDates.IsChecked = true;
                 }
 
-                if (current_account.Flag.Contains("Seen"))
+                if (current_account.Flag.Equals("Seen"))
                 {
                     optSeen.IsChecked = true;
                 }

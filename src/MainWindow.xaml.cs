@@ -63,6 +63,38 @@ namespace ObsaTra
             if (!string.IsNullOrEmpty(Settings.Default.UserInfos))
                 _accounts = JsonConvert.DeserializeObject<Accounts>(Settings.Default.UserInfos);
             RefreshUsers();
+            lstAccounts.ItemsSource = EmailAccounts;
+        }
+
+        private void btnAddAccount_Click(object sender, RoutedEventArgs e)
+        {
+            EditAccount = false;
+            ShowAccountConnection();
+        }
+
+        private void btnEditAccount_Click(object sender, RoutedEventArgs e)
+        {
+            if (lstAccounts.SelectedItem is not EmailAccounts account)
+            {
+                Fun.Alert("Oops!", "Please select an account to edit!", "OK").ShowDialog();
+                return;
+            }
+            selectedEmailAccount = account;
+            EditAccount = true;
+            ShowAccountConnection();
+            // AccountConnection reads EditAccount, so a later Add must not find it still true.
+            EditAccount = false;
+        }
+
+        /// <summary>
+        /// Opens AccountConnection as a modal dialog, offering the users remembered so far, then
+        /// shows the accounts it added or updated.
+        /// </summary>
+        private void ShowAccountConnection()
+        {
+            RefreshUsers();
+            new AccountConnection { Owner = this }.ShowDialog();
+            lstAccounts.Items.Refresh();
         }
 
         /// <summary>
