@@ -5,7 +5,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
 
 namespace ObsaTra
 {
@@ -52,6 +56,19 @@ namespace ObsaTra
 
         #endregion
 
+        /// <summary>
+        /// The window's one progress dialog; closing it only hides it.
+        /// </summary>
+        private readonly ProgressDialog proDialog = new ProgressDialog();
+        /// <summary>
+        /// Set while an extraction runs, for the Pause/Resume and Stop buttons.
+        /// </summary>
+        private PauseOrCancelTokenSource pauseOrCancel;
+        /// <summary>
+        /// The rows the results list shows, in the order shown.
+        /// </summary>
+        private List<MessageRecords> ShownList = new List<MessageRecords>();
+
         public MainWindow()
         {
             InitializeComponent();
@@ -64,6 +81,12 @@ namespace ObsaTra
                 _accounts = JsonConvert.DeserializeObject<Accounts>(Settings.Default.UserInfos);
             RefreshUsers();
             lstAccounts.ItemsSource = EmailAccounts;
+            proDialog.Owner = this;
+
+            var columns = new GridView();
+            foreach (var column in MasterColumnList)
+                columns.Columns.Add(new GridViewColumn { Header = column.ColumnName, DisplayMemberBinding = new Binding(column.ColumnName) });
+            lstEmails.View = columns;
         }
 
         private void btnAddAccount_Click(object sender, RoutedEventArgs e)
@@ -105,6 +128,117 @@ namespace ObsaTra
         {
             _passes = _accounts.UserAccounts.UI.ToList();
             _users = _passes.Select(U => U.id).ToList();
+        }
+
+        /// <summary>
+        /// Extracts every account into EmailList on a worker task, the progress dialog following
+        /// the work. Stop keeps the rows found so far.
+        /// </summary>
+        private async void btnExtract_Click(object sender, RoutedEventArgs e)
+        {
+            if (EmailAccounts.Count == 0)
+            {
+                Fun.Alert("Oops!", "Please add an account first!", "OK").ShowDialog();
+                return;
+            }
+            EmailList.Clear();
+            ShowList();
+            ShowProgress("Extracting Emails", "Connecting...");
+            pauseOrCancel = new PauseOrCancelTokenSource();
+            SetExtracting(true);
+
+            var token = pauseOrCancel.Token;
+            var accounts = EmailAccounts.ToList();
+            string status = "Extraction completed.";
+            try
+            {
+                await Task.Run(async () =>
+                {
+                    foreach (var account in accounts)
+                        await Fun.ExtractEmails(account, EmailList, token, (text, percent) => Dispatcher.Invoke(() =>
+                        {
+                            if (!OpenProDialog) return;
+                            proDialog.lblProStatus.Text = text;
+                            proDialog.Progress = percent;
+                        }));
+                });
+            }
+            catch (OperationCanceledException)
+            {
+                status = "Extraction stopped.";
+            }
+            catch (Exception ex)
+            {
+                status = "Error : " + ex.Message;
+            }
+
+            pauseOrCancel.Dispose();
+            SetExtracting(false);
+            proDialog.lblProStatus.Text = status;
+            ShowList();
+        }
+
+        /// <summary>
+        /// While extracting, only Pause/Resume and Stop act; the other actions read EmailList.
+        /// </summary>
+        private void SetExtracting(bool extracting)
+        {
+            panelActions.IsEnabled = !extracting;
+            btnPause.IsEnabled = extracting;
+            btnStop.IsEnabled = extracting;
+            btnPause.Content = "Pause";
+        }
+
+        private void btnPause_Click(object sender, RoutedEventArgs e)
+        {
+            if (pauseOrCancel.IsPaused())
+            {
+                pauseOrCancel.Resume();
+                btnPause.Content = "Pause";
+            }
+            else
+            {
+                pauseOrCancel.Pause();
+                btnPause.Content = "Resume";
+            }
+        }
+
+        private void btnStop_Click(object sender, RoutedEventArgs e)
+        {
+            pauseOrCancel.Cancel();
+            // A cancel does not end a pause, so paused work is let go to see it.
+            pauseOrCancel.Resume();
+            btnStop.IsEnabled = false;
+        }
+
+        private void ShowProgress(string title, string text)
+        {
+            proDialog.Title = title;
+            proDialog.lblProStatus.Text = text;
+            proDialog.Progress = 0;
+            proDialog.btnProg.Visibility = Visibility.Collapsed;
+            OpenProDialog = true;
+            proDialog.Show();
+        }
+
+        private void ShowList()
+        {
+            ShownList = EmailList.ToList();
+            lstEmails.ItemsSource = ShownList;
+            lblCount.Text = "Emails : " + ShownList.Count;
+        }
+
+        /// <summary>
+        /// Opens the details of the clicked row; AboutMessages enables this window again on closing.
+        /// </summary>
+        private void lstEmails_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (lstEmails.SelectedItem is not MessageRecords row)
+                return;
+            CurrentUId = row.MsgId.ToString();
+            CurrentSId = row.SrNo.ToString();
+            IsEnabled = false;
+            new AboutMessages { Owner = this }.Show();
         }
 
         /// <summary>
