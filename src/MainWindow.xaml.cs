@@ -1,10 +1,13 @@
+using Microsoft.Win32;
 using Newtonsoft.Json;
+using ObsaTra.Dialogs;
 using ObsaTra.Models;
 using ObsaTra.Properties;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -142,6 +145,8 @@ namespace ObsaTra
                 return;
             }
             EmailList.Clear();
+            // A filter of the earlier rows no longer applies.
+            FilterApplied = false;
             ShowList();
             ShowProgress("Extracting Emails", "Connecting...");
             pauseOrCancel = new PauseOrCancelTokenSource();
@@ -221,11 +226,75 @@ namespace ObsaTra
             proDialog.Show();
         }
 
+        /// <summary>
+        /// Shows EmailNumberFilter while the attachment filter is applied, else EmailList, sorted
+        /// by AppsVariables.SortColumnName once a sort is applied (SortOrder 1 descending).
+        /// </summary>
         private void ShowList()
         {
-            ShownList = EmailList.ToList();
+            IEnumerable<MessageRecords> rows = FilterApplied ? EmailNumberFilter : EmailList;
+            if (AppsVariables.SortApplied)
+            {
+                var property = typeof(MessageRecords).GetProperty(AppsVariables.SortColumnName);
+                rows = AppsVariables.SortOrder == 1 ? rows.OrderByDescending(R => property.GetValue(R)) : rows.OrderBy(R => property.GetValue(R));
+            }
+            ShownList = rows.ToList();
             lstEmails.ItemsSource = ShownList;
             lblCount.Text = "Emails : " + ShownList.Count;
+        }
+
+        /// <summary>
+        /// The sort and filter dialogs enable this window again on closing.
+        /// </summary>
+        private void btnSort_Click(object sender, RoutedEventArgs e)
+        {
+            IsEnabled = false;
+            if (new EmailSortDialog { Owner = this }.ShowDialog() == true)
+            {
+                AppsVariables.SortColumnName = MasterColumnList.First(C => C.IsSelected).ColumnName;
+                AppsVariables.SortApplied = true;
+            }
+            ShowList();
+        }
+
+        private void btnFilter_Click(object sender, RoutedEventArgs e)
+        {
+            IsEnabled = false;
+            new AttachmentFilterDialog { Owner = this }.ShowDialog();
+            ShowList();
+        }
+
+        /// <summary>
+        /// Writes the shown rows, in the shown order and the list's columns, to a CSV file that the
+        /// progress dialog's Open File then opens.
+        /// </summary>
+        private async void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new SaveFileDialog { Filter = "CSV file (*.csv)|*.csv", DefaultExt = ".csv", FileName = "Emails" };
+            if (dialog.ShowDialog() != true)
+                return;
+            ShowProgress("Saving Emails", "Saving " + ShownList.Count + " emails...");
+            var rows = ShownList;
+            var columns = MasterColumnList.Select(C => typeof(MessageRecords).GetProperty(C.ColumnName)).ToList();
+            try
+            {
+                await Task.Run(() =>
+                {
+                    using var writer = new StreamWriter(dialog.FileName, false, Encoding.UTF8);
+                    writer.WriteLine(string.Join(",", columns.Select(C => C.Name)));
+                    foreach (var row in rows)
+                        writer.WriteLine(string.Join(",", columns.Select(C => "\"" + Convert.ToString(C.GetValue(row)).Replace("\"", "\"\"") + "\"")));
+                });
+            }
+            catch (Exception ex)
+            {
+                proDialog.lblProStatus.Text = "Error : " + ex.Message;
+                return;
+            }
+            AppsVariables.SavedFileName = dialog.FileName;
+            proDialog.Progress = 100;
+            proDialog.lblProStatus.Text = "File is saved.";
+            proDialog.btnProg.Visibility = Visibility.Visible;
         }
 
         /// <summary>

@@ -264,11 +264,20 @@ public partial class AttachmentFilterDialog
     }
 
     /// <summary>
+    /// The two-condition helpers branch on the first condition in their own order (Contains,
+    /// Equals, Not equal, Begins with, Ends with, Does not contain, Does not begin with, then the
+    /// two lengths). This gives the helper's branch for each combo index, so that each index means
+    /// what it means in FilterOne.
+    /// </summary>
+    private static readonly int[] HelperIndex = { 0, 5, 1, 2, 3, 6, 4, 7, 8 };
+
+    /// <summary>
     /// Two conditions joined with AND. The second condition's index picks the helper and its bool
     /// argument, and the helper then branches on the first condition's index.
     /// </summary>
     private void FilterNumberBothAnd(string domain, int NameOperator, int NameOperator2, string domain2)
     {
+        NameOperator = HelperIndex[NameOperator];
         // Cleared once here because the helpers only append.
         MainWindow.EmailNumberFilter.Clear();
         // The bool argument is true for the positive options (0, 2, 4, 6, 7) and false for the
@@ -596,6 +605,7 @@ public partial class AttachmentFilterDialog
     /// </summary>
     private void FilterNumberBothOr(string domain, int NameOperator, int NameOperator2, string domain2)
     {
+        NameOperator = HelperIndex[NameOperator];
         // Cleared once here because the OR helpers only append.
         MainWindow.EmailNumberFilter.Clear();
         if (NameOperator2.Equals(0))
