@@ -84,6 +84,7 @@ namespace ObsaTra
                         var attachments = account.FetchAttachment
                             ? summary.Attachments.Select((A, n) => new AttachmentInfo { Id = n + 1, Attachment = A }).ToList()
                             : new List<AttachmentInfo>();
+                        string attachmentFile = string.Join(", ", attachments.Select(A => A.Attachment.FileName));
                         msgId++;
                         foreach (string address in addresses.Distinct(StringComparer.OrdinalIgnoreCase))
                         {
@@ -102,7 +103,7 @@ namespace ObsaTra
                                 UId = summary.UniqueId,
                                 Attachments = attachments,
                                 AttachmentCount = attachments.Count,
-                                AttachmentFile = string.Join(", ", attachments.Select(A => A.Attachment.FileName))
+                                AttachmentFile = attachmentFile
                             });
                         }
 
