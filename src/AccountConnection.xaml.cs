@@ -518,6 +518,9 @@ namespace ObsaTra
                 optDupes.IsChecked = current_account.FetchDupes;
                 optMsg5.IsChecked = current_account.Body;
                 optMsg6.IsChecked = current_account.FetchAttachment;
+                optMsg3.IsChecked = current_account.FetchBounced;
+                optMsg0.IsChecked = current_account.FetchHeader;
+                panelHeader.IsEnabled = optMsg0.IsChecked.Value;
 
                 btnVerifyImap.IsEnabled = false;
                 if (current_account.CustomDate)
@@ -670,6 +673,11 @@ namespace ObsaTra
                 temp_.Interval = interval;
                 temp_.Flag = flag;
                 temp_.Body = optMsg5.IsChecked.Value;
+                temp_.To = optTo.IsChecked.Value;
+                temp_.From = optFrom.IsChecked.Value;
+                temp_.Cc = optCc.IsChecked.Value;
+                temp_.Bcc = optBcc.IsChecked.Value;
+                temp_.FetchHeader = optMsg0.IsChecked.Value;
                 temp_.FetchAttachment = optMsg6.IsChecked.Value;
                 temp_.FetchBounced = optMsg3.IsChecked.Value;
                 temp_.CustomDate = optCustomDates.IsChecked.Value;
