@@ -81,7 +81,8 @@ namespace ObsaTra
         /// <summary>
         /// Every row whose MsgId matches is one recipient of the same message; the row whose SrNo
         /// matches is the one displayed. Any exception here, including a null message when no row
-        /// matches, is swallowed and leaves the remaining controls unfilled.
+        /// matches or a failed connection, is shown as a notice and leaves the remaining controls
+        /// unfilled.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
@@ -133,7 +134,10 @@ namespace ObsaTra
                     btnSaveEmail.Visibility = System.Windows.Visibility.Hidden;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ShowSnackBar("Failed", "Error : " + ex.Message.ToString());
+            }
         }
 
         private void btnHideStatus_Click(object sender, RoutedEventArgs e)
@@ -209,9 +213,7 @@ namespace ObsaTra
                                 part.Content.DecodeTo(stream);
                         }
                         ShowSnackBar("Sucess", "File Downloaded Successfully!");
-                        // This opens the default attachment folder, which matches the chosen
-                        // folder only if the user kept the initial directory.
-                        System.Diagnostics.Process.Start(MainWindow.AutoSaveDirAttachments);
+                        System.Diagnostics.Process.Start(dialog.FileName);
                     }
                     catch (Exception ex)
                     {
@@ -288,10 +290,11 @@ namespace ObsaTra
                     {
                         var inbox = client.GetFolder(message.Folder);
                         inbox.Open(MailKit.FolderAccess.ReadOnly);
+                        var failed = new List<string>();
                         foreach (var attachmentInfo in lstViewAttachment)
                         {
                             // Each attachment has its own try, so one failure does not stop the
-                            // rest, and the success notice still appears.
+                            // rest; the failed ones are named in the notice.
                             try
                             {
                                 var entity = inbox.GetBodyPart(message.UId, attachmentInfo.Attachment);
@@ -312,10 +315,16 @@ namespace ObsaTra
                                         part.Content.DecodeTo(stream);
                                 }
                             }
-                            catch { }
+                            catch (Exception ex)
+                            {
+                                failed.Add((attachmentInfo.Attachment.FileName ?? attachmentInfo.Attachment.PartSpecifier) + " : " + ex.Message);
+                            }
                         }
-                        ShowSnackBar("Sucess", "Files Downloaded Successfully!");
-                        System.Diagnostics.Process.Start(MainWindow.AutoSaveDirAttachments);
+                        if (failed.Count > 0)
+                            ShowSnackBar("Failed", "Error : " + string.Join("\n", failed));
+                        else
+                            ShowSnackBar("Sucess", "Files Downloaded Successfully!");
+                        System.Diagnostics.Process.Start(dialog.FileName);
                     }
                 }
                 catch (Exception ex)

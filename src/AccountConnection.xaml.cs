@@ -137,7 +137,7 @@ namespace ObsaTra
 
             lblStatusImap.Text = "Server Connecting...";
             // Disabling the whole window during the await blocks a second Verify click. It is
-            // re-enabled below even when an exception was swallowed.
+            // re-enabled below even when an exception was caught.
             IsEnabled = false;
 
             try
@@ -205,7 +205,12 @@ namespace ObsaTra
                 EmailView.Refresh();
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                lblStatusImap.Text = $"Server Status : Error...» {ex.Message}";
+                imgSpinner.Visibility = Visibility.Collapsed;
+                panelProgress.Visibility = Visibility.Hidden;
+            }
             IsEnabled = true;
         }
 
@@ -610,6 +615,11 @@ namespace ObsaTra
 
             if (interval.Contains("Custom Dates") || (optCustomDates.IsChecked.Value == true))
             {
+                if (dtStart.SelectedDate is null || dtEnd.SelectedDate is null)
+                {
+                    Fun.Alert("Oops!", "Please select start and end dates!", "OK").ShowDialog();
+                    return;
+                }
                 startDate = dtStart.SelectedDate.Value.Date;
                 endDate = dtEnd.SelectedDate.Value.Date;
                 // Produces "Between <start> and <end>" in the current culture's short date format.

@@ -946,6 +946,15 @@ public partial class AttachmentFilterDialog
         AppsVariables.strName = "";
         AppsVariables.strValue1 = "25";
         AppsVariables.strValue2 = "";
+        // This dialog's own stored choices go back to their starting values too, so the next
+        // opening shows no old filter.
+        AppsVariables.defFilterNumber1 = 0;
+        AppsVariables.defFilterNumber2 = 0;
+        AppsVariables.defFilterOepratorAnd = true;
+        AppsVariables.strValueNumber1 = "(";
+        AppsVariables.strValueNumber2 = "";
+        AppsVariables.filterContent = false;
+        MainWindow.EmailNumberFilter.Clear();
     }
 
     /// <summary>
