@@ -175,7 +175,7 @@ namespace ObsaTra
             var link = sender as Hyperlink;
             // Tag is bound to the attachment Id and is matched by its string form.
             if (link.Tag == null) return;
-            string CurrentUId = link.Tag.ToString();
+            string attachmentId = link.Tag.ToString();
 
             CommonOpenFileDialog dialog = new CommonOpenFileDialog();
             dialog.InitialDirectory = MainWindow.AutoSaveDirAttachments;
@@ -191,7 +191,7 @@ namespace ObsaTra
                         inbox.Open(MailKit.FolderAccess.ReadOnly);
                         // An Id with no match yields null, and the NullReferenceException on the
                         // next line is shown by the catch.
-                        AttachmentInfo attachmentInfo = message.Attachments.SingleOrDefault(A => A.Id.ToString().Equals(CurrentUId));
+                        AttachmentInfo attachmentInfo = message.Attachments.SingleOrDefault(A => A.Id.ToString().Equals(attachmentId));
                         var entity = inbox.GetBodyPart(message.UId, attachmentInfo.Attachment);
                         // An attached message is saved whole as "<PartSpecifier>.eml", for example
                         // "2.eml"; other parts are decoded from their transfer encoding.
@@ -246,9 +246,9 @@ namespace ObsaTra
                     var inbox = client.GetFolder(message.Folder);
                     inbox.Open(MailKit.FolderAccess.ReadOnly);
                     // The whole message is fetched by UID and written unchanged.
-                    var messageID = inbox.GetMessage(message.UId);
+                    var mimeMessage = inbox.GetMessage(message.UId);
                     using (var stream = new FileStream(filePath, FileMode.Create))
-                        messageID.WriteTo(stream);
+                        mimeMessage.WriteTo(stream);
                     ShowSnackBar("Sucess", "Email Saved Successfully!");
                     System.Diagnostics.Process.Start(Path.GetFullPath(saveFileDialog.FileName));
                 }

@@ -58,14 +58,14 @@ namespace ObsaTra
                         if (i > 50 || i < 75)
                         {
                             Random random = new Random();
-                            int num2 = random.Next(0, 50);
-                            string str = num2.ToString("D2");
-                            if (str.StartsWith("0"))
+                            int randomNo = random.Next(0, 50);
+                            string strTimeOut = randomNo.ToString("D2");
+                            if (strTimeOut.StartsWith("0"))
                             {
-                                num2 = random.Next(0, 50);
-                                str = num2.ToString("D2");
+                                randomNo = random.Next(0, 50);
+                                strTimeOut = randomNo.ToString("D2");
                             }
-                            Thread.Sleep(Convert.ToInt32(str));
+                            Thread.Sleep(Convert.ToInt32(strTimeOut));
                         }
                     }
                     // Close must run on the UI thread, so it is sent through the Dispatcher.

@@ -18,13 +18,13 @@ public partial class AttachmentFilterDialog
     {
         InitializeComponent();
         EmailList =MainWindow.EmailList; 
-        MouseLeftButtonDown += LoginWindow_MouseLeftButtonDown;
+        MouseLeftButtonDown += Window_MouseLeftButtonDown;
     }
     /// <summary>
     /// The window has WindowStyle None and so no title bar. Holding the left button anywhere on it
     /// drags the window instead.
     /// </summary>
-    private void LoginWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+    private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
         DragMove();
     }
@@ -39,7 +39,7 @@ public partial class AttachmentFilterDialog
         cmbFilterContent.SelectedIndex = AppsVariables.defFilterNumber1;
         cmbFilterContent2.SelectedIndex = AppsVariables.defFilterNumber2;
 
-        if (AppsVariables.defFilterOepratorAnd)
+        if (AppsVariables.defFilterOperatorAnd)
         {
             OptAND.IsChecked = true;
             OptOR.IsChecked = false;
@@ -163,7 +163,7 @@ public partial class AttachmentFilterDialog
         AppsVariables.defFilterNumber1 = cmbFilterContent.SelectedIndex;
         AppsVariables.defFilterNumber2 = cmbFilterContent2.SelectedIndex;
         // Window_Loaded sets both radio buttons to true or false, so IsChecked has a value here.
-        AppsVariables.defFilterOepratorAnd = OptAND.IsChecked.Value;
+        AppsVariables.defFilterOperatorAnd = OptAND.IsChecked.Value;
         AppsVariables.strValueNumber1 = txtValueContent1.Text;
         AppsVariables.strValueNumber2 = txtValueContent2.Text;
 
@@ -618,11 +618,11 @@ public partial class AttachmentFilterDialog
         }
         else if (NameOperator2.Equals(2))
         {
-            FilterBothOrdEqualsTo(domain, NameOperator, domain2, true);
+            FilterBothOrEqualsTo(domain, NameOperator, domain2, true);
         }
         else if (NameOperator2.Equals(3))
         {
-            FilterBothOrdEqualsTo(domain, NameOperator, domain2, false);
+            FilterBothOrEqualsTo(domain, NameOperator, domain2, false);
         }
         else if (NameOperator2.Equals(4))
         {
@@ -703,7 +703,7 @@ public partial class AttachmentFilterDialog
             MainWindow.EmailNumberFilter.AddRange(MainWindow.EmailList.Where(E => (!E.AttachmentFile.Length.Equals(len)) || (E.AttachmentFile.Contains(domain2)) == not));
         }
     }
-    private void FilterBothOrdEqualsTo(string domain, int NameOperator, string domain2, bool not)
+    private void FilterBothOrEqualsTo(string domain, int NameOperator, string domain2, bool not)
     {
         if (NameOperator.Equals(0))
         {
@@ -950,7 +950,7 @@ public partial class AttachmentFilterDialog
         // opening shows no old filter.
         AppsVariables.defFilterNumber1 = 0;
         AppsVariables.defFilterNumber2 = 0;
-        AppsVariables.defFilterOepratorAnd = true;
+        AppsVariables.defFilterOperatorAnd = true;
         AppsVariables.strValueNumber1 = "(";
         AppsVariables.strValueNumber2 = "";
         AppsVariables.filterContent = false;

@@ -20,11 +20,11 @@ namespace ObsaTra.Dialogs
         public EmailSortDialog()
         {
             InitializeComponent();
-            MouseLeftButtonDown += LoginWindow_MouseLeftButtonDown;
+            MouseLeftButtonDown += Window_MouseLeftButtonDown;
             ColumnList = MainWindow.MasterColumnList;
         }
 
-        private void LoginWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             DragMove();
         }
