@@ -136,7 +136,7 @@ namespace ObsaTra
             }
             catch (Exception ex)
             {
-                ShowSnackBar("Failed", "Error : " + ex.Message.ToString());
+                ShowSnackBar("Failed", "Error : " + ex.Message);
             }
         }
 
@@ -254,7 +254,7 @@ namespace ObsaTra
                 }
                 catch (Exception ex)
                 {
-                    ShowSnackBar("Failed", "Error : " + ex.Message.ToString());
+                    ShowSnackBar("Failed", "Error : " + ex.Message);
                 }
                 panelProgress.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -329,7 +329,7 @@ namespace ObsaTra
                 }
                 catch (Exception ex)
                 {
-                    ShowSnackBar("Failed", "Error : " + ex.Message.ToString());
+                    ShowSnackBar("Failed", "Error : " + ex.Message);
                 }
                 panelProgress.Visibility = System.Windows.Visibility.Collapsed;
             }

@@ -155,12 +155,10 @@ namespace ObsaTra
                     {
                         // Stored with Fun.Encrypt(…, true). txtUserImap_SelectionChanged reads it
                         // back with Fun.Decrypt(…, true, AppsVariables.ApiAuthorizationCode).
-                        string temp_ = Fun.Encrypt(txtPasswordImap.Password, true);
-
                         UserInfos _ui = new()
                         {
                             id = txtUserImap.Text,
-                            p1 = temp_
+                            p1 = Fun.Encrypt(txtPasswordImap.Password, true)
                         };
 
                         // An empty settings value means nothing has been saved yet, so a fresh
@@ -189,9 +187,7 @@ namespace ObsaTra
 
                         // The whole account list is written back as one JSON string into a single
                         // settings value.
-                        string _json = JsonConvert.
-                                        SerializeObject(MainWindow._accounts);
-                        Properties.Settings.Default.UserInfos = _json;
+                        Properties.Settings.Default.UserInfos = JsonConvert.SerializeObject(MainWindow._accounts);
                         Properties.Settings.Default.Save();
                     }
                 }
@@ -261,7 +257,7 @@ namespace ObsaTra
                 // Returning the cleared lstFolderImap gives the caller an empty list, which it
                 // treats as a failed verification.
                 if (!client.IsConnected)
-                    return await Task.FromResult(lstFolderImap);
+                    return lstFolderImap;
 
                 try
                 {
@@ -290,7 +286,7 @@ namespace ObsaTra
                     // Disconnect(true) sends LOGOUT before closing. The using block then disposes
                     // the client.
                     client.Disconnect(true);
-                    return await Task.FromResult(lstFolderImap);
+                    return lstFolderImap;
                 }
 
                 // Only the direct children of the first personal namespace are listed. Passing
@@ -392,7 +388,7 @@ namespace ObsaTra
 
                 client.Disconnect(true);
             }
-            return await Task.FromResult(lstFolderImap);
+            return lstFolderImap;
         }
 
         private void ShowInfo(string server)
@@ -506,8 +502,7 @@ namespace ObsaTra
                 grpServer.IsEnabled = false;
                 grpUser.IsEnabled = false;
                 txtUserImap.Text = current_account.User;
-                string temp_pass = current_account.Password;
-                txtPasswordImap.Password = temp_pass;
+                txtPasswordImap.Password = current_account.Password;
                 txtPortImap.Value = current_account.Port;
                 txtServerImap.Text = current_account.Server;
                 chkSslImap.IsChecked = current_account.Ssl;

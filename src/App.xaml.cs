@@ -49,10 +49,7 @@ namespace ObsaTra
                         }
 
                         // Invoke waits for the UI thread, so the updates arrive in order.
-                        splashScreen.Dispatcher.Invoke<double>(new Func<double>(() =>
-                        {
-                            return splashScreen.Progress = i;
-                        }));
+                        splashScreen.Dispatcher.Invoke(() => splashScreen.Progress = i);
 
                     }
                     this.Dispatcher.Invoke(() =>
